@@ -106,7 +106,7 @@ namespace SolvaVo.App.FreeSMS {
                     Message = message,
                     Recipients = new string[1] { originalRecipient },
                     Sender = originalSender,
-                    Sent = DateTime.Parse(dateString),
+                    Sent = DateTime.Parse(dateString, format),
                     Status = status
                 });
             }
@@ -178,10 +178,11 @@ namespace SolvaVo.App.FreeSMS {
 
         public void Send(SMS package) {
             foreach(string message in package.Pages) {
+            foreach(string recipient in package.Recipients) {
             TheWebAgent.GoToNext("http://mailsms.paran.com/send/send.do?cmd=send");
             TheWebAgent.Req.Referer = "http://mailsms.paran.com/send.html";
             SolvaVo.Library.Web.StringPost post = new SolvaVo.Library.Web.StringPost(TheKoreanEncoding);
-            post.AddItem("call", package.Recipients[0]);
+            post.AddItem("call", recipient);
             post.AddItem("callNames", "null");
             post.AddItem("phoneNum", package.MyNumber);
             post.AddItem("hiddenAdverText");
@@ -192,6 +193,7 @@ namespace SolvaVo.App.FreeSMS {
 
             if (html.Contains("본인 확인을 받지 않았습니다"))
                 throw new ApplicationException("파란 서버에서 SMS를 보내기 위해서는 처음에 한 번 파란 웹사이트에서 휴대 전화 인증 과정을 거쳐야 합니다. ");
+            }
             }
         }
     }
