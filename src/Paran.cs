@@ -52,7 +52,7 @@ namespace SolvaVo.App.FreeSMS {
             post.AddItem("csv_gubun", 1);
             TheWebAgent.ThePostHandler = post;
             string result = TheWebAgent.SendRequestAndReadAllHtml();
-            System.Collections.Generic.List<Contact> contactList = new System.Collections.Generic.List<Contact>();
+            List<Contact> contactList = new List<Contact>();
 
             int index = 0;
             int end = 0;
@@ -77,7 +77,7 @@ namespace SolvaVo.App.FreeSMS {
             string html = TheWebAgent.SendRequestAndReadAllHtml();
             
             List<SentHistory> historyList =
-                new System.Collections.Generic.List<SentHistory>();
+                new List<SentHistory>();
 
             int index = 0;
             int end = 0;
@@ -122,7 +122,7 @@ namespace SolvaVo.App.FreeSMS {
             string domain = id.Substring(domainIndex + 1);
 
             TheWebAgent.GoToNext("http://main.paran.com/mainAction.do?method=paranMainLogin");
-            SolvaVo.Library.Web.StringPost post = new SolvaVo.Library.Web.StringPost(TheKoreanEncoding);
+            StringPost post = new StringPost(TheKoreanEncoding);
             post.AddRawItems("wbFurl=http%3A%2F%2Fmailsms.paran.com&wbSurl=http%3A%2F%2Fmailsms.paran.com");
             post.AddItem("wbUserid", paranID);
             post.AddItem("wbDomain", domain);
@@ -181,7 +181,7 @@ namespace SolvaVo.App.FreeSMS {
             foreach(string recipient in package.Recipients) {
             TheWebAgent.GoToNext("http://mailsms.paran.com/send/send.do?cmd=send");
             TheWebAgent.Req.Referer = "http://mailsms.paran.com/send.html";
-            SolvaVo.Library.Web.StringPost post = new SolvaVo.Library.Web.StringPost(TheKoreanEncoding);
+            StringPost post = new StringPost(TheKoreanEncoding);
             post.AddItem("call", recipient);
             post.AddItem("callNames", "null");
             post.AddItem("phoneNum", package.MyNumber);
