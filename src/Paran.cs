@@ -127,7 +127,7 @@ namespace SolvaVo.App.FreeSMS {
             post.AddItem("wbUserid", paranID);
             post.AddItem("wbDomain", domain);
             post.AddItem("wbPasswd", password);
-            post.AddRawItems("&wbSaveID=1&wbSecure=1&x=0&y=0"); ;
+            post.AddRawItems("&wbSaveID=1&wbSecure=1&x=0&y=0");
             TheWebAgent.ThePostHandler = post;
             
             string html = TheWebAgent.SendRequestAndReadAllHtml();
